@@ -1,0 +1,11 @@
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Web.Services;
+using System.Web.Services.Protocols;
+using System.Xml.Serialization;
+
+namespace TextVoiceG.net.azurewebsites.wcftxttospeech
+{
+    [GeneratedCode("System.Web.Services", "4.8.4084.0")]
+    public delegate void DoWorkCompletedEventHandler(object sender, AsyncCompletedEventArgs e);
+}
