@@ -111,6 +111,25 @@ namespace TextVoiceG
             }
         }
 
+        /// <summary>
+        /// A string preference; an absent key or a failed read gives an empty string.
+        /// </summary>
+        private string GetEnteredValue(string GetKey)
+        {
+            try
+            {
+                ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
+                return prefs.GetString(GetKey, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) +
+                             "<br /><br />" + Convert.ToString(ex.Source);
+                SendError(errorBody);
+                return string.Empty;
+            }
+        }
+
         private void SaveIntValues(string Key, int value)
         {
             try

@@ -22,8 +22,6 @@ using Android.Content;
 using Android.Preferences;
 using System;
 using Android.Speech;
-using Android.Provider;
-using Android.Media;
 using Android.Runtime;
 using Object = Java.Lang.Object;
 using System.IO;

@@ -1,3 +1,5 @@
+using System;
+
 namespace TextVoiceG.Common
 {
     public static class ReportError
@@ -7,6 +9,20 @@ namespace TextVoiceG.Common
         /// </summary>
         public static void SendError(string errorBody)
         {
+            try
+            {
+                string reportUrl = Android.App.Application.Context.GetString(Resource.String.report_url);
+                string body = Utility.deviceInfo + "<br /><br />" + errorBody;
+
+                using (WebClientWithTimeout client = new WebClientWithTimeout())
+                {
+                    client.UploadString(reportUrl, body);
+                }
+            }
+            catch (Exception)
+            {
+
+            }
         }
     }
 }

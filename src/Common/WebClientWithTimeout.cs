@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using Android.App;
 using Android.Content;
-using Android.Locations;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
