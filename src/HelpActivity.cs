@@ -3,6 +3,7 @@ using Android.App;
 using Android.Net;
 using Android.OS;
 using Android.Views;
+using Android.Widget;
 using AndroidX.AppCompat.App;
 using TextVoiceG.Common;
 
@@ -10,7 +11,7 @@ namespace TextVoiceG
 {
     /// <summary>
     /// How to use the app, the App Installation Guide for the speech engine and the disabled-person
-    /// mode features; the text is the help_text string.
+    /// mode features.
     /// </summary>
     [Activity(Label = "Help", Theme = "@style/Theme.DesignDemo")]
     public class HelpActivity : AppCompatActivity
@@ -24,6 +25,8 @@ namespace TextVoiceG
                 var appbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.appBar);
                 SetSupportActionBar(appbar);
                 SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+                // The disabled-person mode features are told the same way as in Settings.
+                FindViewById<TextView>(Resource.Id.tvHelpText).Text = GetString(Resource.String.help_text) + "\n\n" + Utility.infoTitle_disabled + "\n" + Utility.infoMsg_disabled;
             }
             catch (Exception ex)
             {

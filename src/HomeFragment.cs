@@ -1255,6 +1255,7 @@ namespace TextVoiceG
                     if (!this.textToSpeech.IsSpeaking)
                     {
                         this.Speak(text);
+                        this.ShowRateUs();
                     }
                     else
                     {

@@ -1210,6 +1210,7 @@ namespace TextVoiceG
                     if (!textToSpeech.IsSpeaking)
                     {
                         Speak(txtDataToPlay);
+                        ShowRateUs();
                     }
                     else
                     {

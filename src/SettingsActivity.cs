@@ -95,7 +95,9 @@ namespace TextVoiceG
                     spinnerVoice.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerItem, listVoices.Select(v => v._displayNameLanguage).ToList());
 
                     string savedVoice = PreferenceManager.GetDefaultSharedPreferences(this).GetString("actualVoiceLocaleName", string.Empty);
-                    spinnerVoice.SetSelection(listVoices.FindIndex(v => v._actualName == savedVoice));
+                    // With no saved voice, the voice of the phone's language is shown.
+                    int voiceIndex = listVoices.FindIndex(v => v._actualName == savedVoice);
+                    spinnerVoice.SetSelection(voiceIndex >= 0 ? voiceIndex : listVoices.FindIndex(v => v._voice.Locale.Equals(Java.Util.Locale.Default)));
                 }
                 else
                 {

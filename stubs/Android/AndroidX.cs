@@ -34,7 +34,7 @@ namespace AndroidX.AppCompat.App
         public class Builder : Java.Lang.Object
         {
             readonly AlertDialog dialog = new AlertDialog();
-            public Builder(Context context) { }
+            public Builder(Context context) { dialog.owner = context as Activity; }
             public Builder SetTitle(string title) { dialog.title = title; return this; }
             public Builder SetMessage(string message) { dialog.message = message; return this; }
             public Builder SetView(View view) { dialog.view = view; return this; }

@@ -258,6 +258,7 @@ namespace Android.App
     public class Dialog : Java.Lang.Object
     {
         internal string title, message;
+        internal Activity owner;
         internal View view;
         internal readonly List<(string label, EventHandler<DialogClickEventArgs> handler, int which)> buttons = new List<(string, EventHandler<DialogClickEventArgs>, int)>();
         public bool IsShowing => Host.Dialogs.Contains(this);
@@ -293,7 +294,8 @@ namespace Android.App
                     else if (v is Widget.TextView t && !string.IsNullOrEmpty(t.Text)) texts.Add(t.Text);
                 }
             }
-            return string.Join(" | ", texts.Append(string.Join(", ", labels))).Replace("\n", " ");
+            if (labels.Count > 0) texts.Add(string.Join(", ", labels));
+            return string.Join(" | ", texts).Replace("\n", " ");
         }
 
         /// <summary>Presses the button with that label, as the user would.</summary>
@@ -312,7 +314,7 @@ namespace Android.App
         public class Builder : Java.Lang.Object
         {
             readonly AlertDialog dialog = new AlertDialog();
-            public Builder(Context context) { }
+            public Builder(Context context) { dialog.owner = context as Activity; }
             public Builder SetTitle(string title) { dialog.title = title; return this; }
             public Builder SetMessage(string message) { dialog.message = message; return this; }
             public Builder SetView(View view) { dialog.view = view; return this; }

@@ -26,6 +26,9 @@ namespace Android.StandIn
         internal static readonly List<App.Activity> Activities = new List<App.Activity>();
         public static readonly List<App.Dialog> Dialogs = new List<App.Dialog>();
         public static Widget.PopupMenu Popup;
+
+        /// <summary>The dialogs shown over the activity in front, newest last.</summary>
+        public static List<App.Dialog> VisibleDialogs => Dialogs.Where(d => d.owner == null || d.owner == Top).ToList();
         public static Google.Android.Material.Snackbar.Snackbar Snackbar;
         internal static (App.Activity activity, int code) SpeechRequest;
         internal static readonly List<Speech.Tts.TextToSpeech> Engines = new List<Speech.Tts.TextToSpeech>();
@@ -170,13 +173,13 @@ namespace Android.StandIn
 
         internal static void Launch(Type type, Content.Intent intent)
         {
-            var below = Top;
-            below?.DoPause();
+            Activities.LastOrDefault(a => a.resumed)?.DoPause();
             var activity = (App.Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
             Activities.Add(activity);
             activity.DoCreate();
-            if (activity.finished) { Finish(activity); return; }
+            // Finished in OnCreate: it goes once what it started has come up.
+            if (activity.finished) { Post(() => Finish(activity)); return; }
             activity.DoResume();
         }
 
@@ -185,8 +188,9 @@ namespace Android.StandIn
             bool wasTop = activity.resumed;
             if (activity.resumed) activity.DoPause();
             Activities.Remove(activity);
+            Dialogs.RemoveAll(d => d.owner == activity);
             activity.DoDestroy();
-            if (wasTop) Top?.DoResume();
+            if (wasTop && Top != null && !Top.resumed) Top.DoResume();
             if (Activities.Count == 0) Print("[app] no activity left");
         }
 

@@ -64,13 +64,14 @@ namespace Android.Speech.Tts
         class Utterance
         {
             public string Text, Id, File;
+            public bool Stopped;
         }
 
         readonly bool bound;
         readonly object gate = new object();
         readonly Queue<Utterance> queue = new Queue<Utterance>();
         Utterance current;
-        bool interrupted, shutdown;
+        bool shutdown;
         UtteranceProgressListener listener;
 
         public TextToSpeech(Context context, IOnInitListener listener, string engine)
@@ -159,8 +160,10 @@ namespace Android.Speech.Tts
 
         void Clear()
         {
+            // The engine is idle at once; the utterance that was speaking ends with OnStop.
             queue.Clear();
-            if (current != null) interrupted = true;
+            if (current != null) current.Stopped = true;
+            current = null;
             Monitor.PulseAll(gate);
         }
 
@@ -186,7 +189,6 @@ namespace Android.Speech.Tts
                     while (queue.Count == 0 && !shutdown) Monitor.Wait(gate);
                     if (shutdown) return;
                     u = current = queue.Dequeue();
-                    interrupted = false;
                 }
                 int words = u.Text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Length;
                 int ms = (int)(words * Host.WordMs / (SpeechRate > 0 ? SpeechRate : 1));
@@ -197,7 +199,7 @@ namespace Android.Speech.Tts
                     lock (gate)
                     {
                         var end = DateTime.UtcNow.AddMilliseconds(ms);
-                        while (!interrupted && !shutdown && DateTime.UtcNow < end) Monitor.Wait(gate, end - DateTime.UtcNow);
+                        while (!u.Stopped && !shutdown && DateTime.UtcNow < end) Monitor.Wait(gate, end - DateTime.UtcNow);
                     }
                 }
                 else
@@ -206,7 +208,7 @@ namespace Android.Speech.Tts
                     Host.Print("[file] " + u.File);
                 }
                 bool stopped;
-                lock (gate) stopped = interrupted;
+                lock (gate) stopped = u.Stopped;
                 if (stopped) listener?.OnStop(u.Id, true); else listener?.OnDone(u.Id);
                 lock (gate) { if (current == u) current = null; }
             }

@@ -127,7 +127,7 @@ namespace Device
                     popup.Choose(popup.Menu.FindItem(Host.IdOf(arg)) ?? throw new InvalidOperationException("no popup item " + arg));
                     break;
                 case "button":
-                    var dialog = Host.Dialogs.LastOrDefault() ?? throw new InvalidOperationException("no dialog is open");
+                    var dialog = Host.VisibleDialogs.LastOrDefault() ?? throw new InvalidOperationException("no dialog is open");
                     if (!dialog.Press((arg + " " + rest).Trim())) throw new InvalidOperationException("no button " + (arg + " " + rest).Trim());
                     break;
                 case "snackbar":
@@ -144,7 +144,7 @@ namespace Device
                     break;
                 case "back":
                     if (Host.Popup != null) Host.Popup.Dismiss();
-                    else if (Host.Dialogs.Count > 0) Host.Dialogs.Last().Dismiss();
+                    else if (Host.VisibleDialogs.Count > 0) Host.VisibleDialogs.Last().Dismiss();
                     else top.OnBackPressed();
                     break;
                 case "up": top.OnOptionsItemSelected(new MenuItem(Android.Resource.Id.Home, "Up")); break;
@@ -156,13 +156,23 @@ namespace Device
         T Find<T>(string idName) where T : View
         {
             int id = Host.IdOf(idName);
-            var roots = Host.Dialogs.AsEnumerable().Reverse().Select(d => d.ContentView).Append(Host.Top?.ContentView).Where(v => v != null);
+            var roots = Host.VisibleDialogs.AsEnumerable().Reverse().Select(d => d.ContentView).Append(Host.Top?.ContentView).Where(v => v != null);
             foreach (var root in roots)
             {
-                var view = root.Descendants().FirstOrDefault(v => v.Id == id && id != 0);
+                var view = root.Descendants().FirstOrDefault(v => v.Id == id && id != 0 && Shown(v));
                 if (view != null) return (T)view;
             }
             throw new InvalidOperationException("no view " + idName);
+        }
+
+        /// <summary>Only a view that is visible, in visible parents, can be touched.</summary>
+        static bool Shown(View view)
+        {
+            for (; view != null; view = view.Parent)
+            {
+                if (view.Visibility != ViewStates.Visible) return false;
+            }
+            return true;
         }
 
         void PrintScreen()
@@ -171,7 +181,7 @@ namespace Device
             Activity top = Host.Top;
             screen.Append("[screen] " + (top == null ? "(no activity)" : top.GetType().Name));
             if (top?.ContentView != null) Describe(top.ContentView, screen);
-            foreach (var dialog in Host.Dialogs)
+            foreach (var dialog in Host.VisibleDialogs)
             {
                 screen.Append("\n[dialog] " + dialog.Describe());
                 if (dialog.ContentView != null) Describe(dialog.ContentView, screen);
@@ -187,7 +197,7 @@ namespace Device
                 if (view.Parent is AdapterView) continue;
                 screen.Append("\n  " + Host.NameOf("Id", view.Id) + " " + view.GetType().Name);
                 if (view.Visibility != ViewStates.Visible) screen.Append(" (" + view.Visibility.ToString().ToLowerInvariant() + ")");
-                if (view.State != "") screen.Append(" " + view.State);
+                if (view.State != "") screen.Append((view.State.StartsWith("\n") ? "" : " ") + view.State);
             }
         }
 
