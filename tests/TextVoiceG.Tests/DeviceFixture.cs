@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Android.StandIn;
+using Android.Views;
+using Android.Widget;
 using Device;
 using TextVoiceG.Common;
 using Xunit;
@@ -64,6 +68,34 @@ namespace TextVoiceG.Tests
                 Thread.Sleep(10);
             }
             return false;
+        }
+
+        /// <summary>A shown view of the top dialog or the top activity, by its id name.</summary>
+        public T View<T>(string idName) where T : View
+        {
+            T found = null;
+            Host.Invoke(() => found = Host.VisibleDialogs.Select(d => d.ContentView).Append(Host.Top.ContentView)
+                .Where(v => v != null).Select(v => v.FindViewById<T>(Host.IdOf(idName))).LastOrDefault(v => v != null));
+            return found;
+        }
+
+        /// <summary>The position of the first row of a list whose text holds the given text.</summary>
+        public int Row(string listId, string text)
+        {
+            var rows = View<AdapterView>(listId).Rows().ToList();
+            return rows.FindIndex(r => r.Descendants().OfType<TextView>().Any(t => t.Text.Contains(text)));
+        }
+
+        /// <summary>Records the text box each time a part is highlighted, marked [[like this]].</summary>
+        public List<string> Highlights(string idName)
+        {
+            var shown = new List<string>();
+            var box = View<TextView>(idName);
+            box.TextChanged += (s, e) =>
+            {
+                if (box.Spans.Count > 0) lock (shown) shown.Add(box.State.Trim('"'));
+            };
+            return shown;
         }
 
         public string Prefs => File.ReadAllText(Path.Combine(DataDir, "shared_prefs", "com.TextVoice.TextVoiceG_preferences.xml"));
