@@ -53,7 +53,7 @@ namespace TextVoiceG.Tests
         }
 
         [Fact]
-        public void AnErrorIsReportedWithTheDeviceDetails()
+        public async Task AnErrorIsReportedWithTheDeviceDetails()
         {
             using (var app = new DeviceFixture().Start())
             using (var listener = new HttpListener())
@@ -71,10 +71,11 @@ namespace TextVoiceG.Tests
                 app.Run("nav nav_options", "tap btnAddBook");
                 app.Run("item lvFiles " + app.Row("lvFiles", "notes.txt"), "tap btnPopupMenu", "popup imgGoToPage", "type txtGoToPageno abc", "tap btnOkPopup");
 
-                Assert.True(received.Wait(10000));
-                Assert.Contains("Model - StandIn Phone", received.Result);
-                Assert.Contains("txtGoToPageno.Text: abc", received.Result);
-                Assert.Contains("FormatException", received.Result);
+                Assert.Same(received, await Task.WhenAny(received, Task.Delay(10000)));
+                string report = await received;
+                Assert.Contains("Model - StandIn Phone", report);
+                Assert.Contains("txtGoToPageno.Text: abc", report);
+                Assert.Contains("FormatException", report);
             }
         }
     }
