@@ -4,12 +4,10 @@ using System.IO;
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Net;
 using Android.OS;
 using Android.Preferences;
 using Android.Views;
 using Android.Widget;
-using AndroidX.AppCompat.App;
 using TextVoiceG.Common;
 using TextVoiceG.FileDialogFiles;
 
@@ -20,7 +18,7 @@ namespace TextVoiceG
     /// with ReadPDF and handed to the home screen through Utility, which reads it page by page.
     /// </summary>
     [Activity(Label = "Audio Books", Theme = "@style/Theme.DesignDemo")]
-    public class AudioBooksListActivity : AppCompatActivity
+    public class AudioBooksListActivity : ToolbarActivity
     {
         List<TbBookDetail> listBooks;
         ListView lvBooks;
@@ -36,10 +34,7 @@ namespace TextVoiceG
             try
             {
                 base.OnCreate(savedInstanceState);
-                SetContentView(Resource.Layout.activity_audio_books);
-                var appbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.appBar);
-                SetSupportActionBar(appbar);
-                SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+                SetContentViewWithToolbar(Resource.Layout.activity_audio_books);
 
                 tvNoBooks = FindViewById<TextView>(Resource.Id.tvNoBooks);
                 lvBooks = FindViewById<ListView>(Resource.Id.lvBooks);
@@ -201,35 +196,6 @@ namespace TextVoiceG
             {
                 string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
                 SendError(errorBody);
-            }
-        }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            switch (item.ItemId)
-            {
-                case Android.Resource.Id.Home:
-                    Finish();
-                    return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
-
-        /// <summary>
-        /// Reports only with an active network and swallows its own failures.
-        /// </summary>
-        private void SendError(string errorBody)
-        {
-            try
-            {
-                ConnectivityManager connectivityManager = (ConnectivityManager)GetSystemService(ConnectivityService);
-                if (connectivityManager != null && connectivityManager.ActiveNetworkInfo != null)
-                {
-                    ReportError.SendError(errorBody);
-                }
-            }
-            catch (Exception)
-            {
             }
         }
     }

@@ -1,10 +1,7 @@
 using System;
 using Android.App;
-using Android.Net;
 using Android.OS;
-using Android.Views;
 using Android.Widget;
-using AndroidX.AppCompat.App;
 using TextVoiceG.Common;
 
 namespace TextVoiceG
@@ -14,17 +11,14 @@ namespace TextVoiceG
     /// mode features.
     /// </summary>
     [Activity(Label = "Help", Theme = "@style/Theme.DesignDemo")]
-    public class HelpActivity : AppCompatActivity
+    public class HelpActivity : ToolbarActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)
         {
             try
             {
                 base.OnCreate(savedInstanceState);
-                SetContentView(Resource.Layout.activity_help);
-                var appbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.appBar);
-                SetSupportActionBar(appbar);
-                SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+                SetContentViewWithToolbar(Resource.Layout.activity_help);
                 // The disabled-person mode features are told the same way as in Settings.
                 FindViewById<TextView>(Resource.Id.tvHelpText).Text = GetString(Resource.String.help_text) + "\n\n" + Utility.infoTitle_disabled + "\n" + Utility.infoMsg_disabled;
             }
@@ -32,35 +26,6 @@ namespace TextVoiceG
             {
                 string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
                 SendError(errorBody);
-            }
-        }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            switch (item.ItemId)
-            {
-                case Android.Resource.Id.Home:
-                    Finish();
-                    return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
-
-        /// <summary>
-        /// Reports only with an active network and swallows its own failures.
-        /// </summary>
-        private void SendError(string errorBody)
-        {
-            try
-            {
-                ConnectivityManager connectivityManager = (ConnectivityManager)GetSystemService(ConnectivityService);
-                if (connectivityManager != null && connectivityManager.ActiveNetworkInfo != null)
-                {
-                    ReportError.SendError(errorBody);
-                }
-            }
-            catch (Exception)
-            {
             }
         }
     }

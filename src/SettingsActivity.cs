@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Net;
 using Android.OS;
 using Android.Preferences;
 using Android.Speech.Tts;
-using Android.Views;
 using Android.Widget;
-using AndroidX.AppCompat.App;
 using TextVoiceG.Common;
 
 namespace TextVoiceG
@@ -20,7 +17,7 @@ namespace TextVoiceG
     /// leaves unsaved.
     /// </summary>
     [Activity(Label = "Settings", Theme = "@style/Theme.DesignDemo")]
-    public class SettingsActivity : AppCompatActivity, TextToSpeech.IOnInitListener
+    public class SettingsActivity : ToolbarActivity, TextToSpeech.IOnInitListener
     {
         // The names HomeFragment knows; the first is its default.
         static readonly string[] highlightColors = { "LightSteelBlue", "LightPink", "Lime", "LightYellow", "LightBlue", "Wheat", "LightGreen", "Yellow" };
@@ -43,10 +40,7 @@ namespace TextVoiceG
             try
             {
                 base.OnCreate(savedInstanceState);
-                SetContentView(Resource.Layout.activity_settings);
-                var appbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.appBar);
-                SetSupportActionBar(appbar);
-                SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+                SetContentViewWithToolbar(Resource.Layout.activity_settings);
 
                 spinnerVoice = FindViewById<Spinner>(Resource.Id.spinnerVoice);
                 spinnerHighlightColor = FindViewById<Spinner>(Resource.Id.spinnerHighlightColor);
@@ -178,16 +172,6 @@ namespace TextVoiceG
             }
         }
 
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            switch (item.ItemId)
-            {
-                case Android.Resource.Id.Home:
-                    Finish();
-                    return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
 
         protected override void OnDestroy()
         {
@@ -203,24 +187,6 @@ namespace TextVoiceG
             {
                 string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
                 SendError(errorBody);
-            }
-        }
-
-        /// <summary>
-        /// Reports only with an active network and swallows its own failures.
-        /// </summary>
-        private void SendError(string errorBody)
-        {
-            try
-            {
-                ConnectivityManager connectivityManager = (ConnectivityManager)GetSystemService(ConnectivityService);
-                if (connectivityManager != null && connectivityManager.ActiveNetworkInfo != null)
-                {
-                    ReportError.SendError(errorBody);
-                }
-            }
-            catch (Exception)
-            {
             }
         }
     }

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
-using Android.Net;
 using Android.OS;
 using Android.Speech;
-using Android.Views;
 using Android.Widget;
-using AndroidX.AppCompat.App;
 using TextVoiceG.Common;
 
 namespace TextVoiceG
@@ -17,7 +14,7 @@ namespace TextVoiceG
     /// text box.
     /// </summary>
     [Activity(Label = "Speech To Text", Theme = "@style/Theme.DesignDemo")]
-    public class SpeechToText : AppCompatActivity
+    public class SpeechToText : ToolbarActivity
     {
         private const int VoiceRequest = 10;
         EditText txtSpeechResult;
@@ -27,10 +24,7 @@ namespace TextVoiceG
             try
             {
                 base.OnCreate(savedInstanceState);
-                SetContentView(Resource.Layout.activity_speech_to_text);
-                var appbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.appBar);
-                SetSupportActionBar(appbar);
-                SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+                SetContentViewWithToolbar(Resource.Layout.activity_speech_to_text);
                 txtSpeechResult = FindViewById<EditText>(Resource.Id.txtSpeechResult);
                 FindViewById<Button>(Resource.Id.btnSpeak).Click += delegate { btnSpeak_Click(); };
             }
@@ -82,35 +76,6 @@ namespace TextVoiceG
             {
                 string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
                 SendError(errorBody);
-            }
-        }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            switch (item.ItemId)
-            {
-                case Android.Resource.Id.Home:
-                    Finish();
-                    return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
-
-        /// <summary>
-        /// Reports only with an active network and swallows its own failures.
-        /// </summary>
-        private void SendError(string errorBody)
-        {
-            try
-            {
-                ConnectivityManager connectivityManager = (ConnectivityManager)GetSystemService(ConnectivityService);
-                if (connectivityManager != null && connectivityManager.ActiveNetworkInfo != null)
-                {
-                    ReportError.SendError(errorBody);
-                }
-            }
-            catch (Exception)
-            {
             }
         }
     }

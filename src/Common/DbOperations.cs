@@ -16,6 +16,11 @@ namespace TextVoiceG.Common
             get { return Path.Combine(Android.App.Application.Context.FilesDir.AbsolutePath, "TextVoice.db3"); }
         }
 
+        static void Report(Exception ex)
+        {
+            ReportError.SendError(ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source));
+        }
+
         public static void CreateDatabase()
         {
             try
@@ -28,8 +33,7 @@ namespace TextVoiceG.Common
             }
             catch (Exception ex)
             {
-                string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
-                ReportError.SendError(errorBody);
+                Report(ex);
             }
         }
 
@@ -44,8 +48,7 @@ namespace TextVoiceG.Common
             }
             catch (Exception ex)
             {
-                string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
-                ReportError.SendError(errorBody);
+                Report(ex);
             }
         }
 
@@ -63,8 +66,7 @@ namespace TextVoiceG.Common
             }
             catch (Exception ex)
             {
-                string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
-                ReportError.SendError(errorBody);
+                Report(ex);
                 return null;
             }
         }
@@ -80,8 +82,7 @@ namespace TextVoiceG.Common
             }
             catch (Exception ex)
             {
-                string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
-                ReportError.SendError(errorBody);
+                Report(ex);
             }
         }
 
@@ -96,8 +97,7 @@ namespace TextVoiceG.Common
             }
             catch (Exception ex)
             {
-                string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
-                ReportError.SendError(errorBody);
+                Report(ex);
                 return null;
             }
         }
@@ -116,8 +116,7 @@ namespace TextVoiceG.Common
             }
             catch (Exception ex)
             {
-                string errorBody = ex.ToString() + "<br /><br />" + Convert.ToString(ex.Message) + "<br /><br />" + Convert.ToString(ex.StackTrace) + "<br /><br />" + Convert.ToString(ex.Source);
-                ReportError.SendError(errorBody);
+                Report(ex);
             }
         }
     }

@@ -31,18 +31,9 @@ namespace AndroidX.AppCompat.App
 
     public class AlertDialog : Dialog
     {
-        public class Builder : Java.Lang.Object
+        public class Builder : DialogBuilder<AlertDialog, Builder>
         {
-            readonly AlertDialog dialog = new AlertDialog();
-            public Builder(Context context) { dialog.owner = context as Activity; }
-            public Builder SetTitle(string title) { dialog.title = title; return this; }
-            public Builder SetMessage(string message) { dialog.message = message; return this; }
-            public Builder SetView(View view) { dialog.view = view; return this; }
-            public Builder SetCancelable(bool cancelable) => this;
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.buttons.Add((text, handler, -1)); return this; }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.buttons.Add((text, handler, -2)); return this; }
-            public AlertDialog Create() => dialog;
-            public AlertDialog Show() { dialog.Show(); return dialog; }
+            public Builder(Context context) : base(context) { }
         }
     }
 

@@ -309,20 +309,26 @@ namespace Android.App
         }
     }
 
+    /// <summary>The builder both AlertDialog classes share.</summary>
+    public abstract class DialogBuilder<TDialog, TBuilder> : Java.Lang.Object where TDialog : Dialog, new() where TBuilder : DialogBuilder<TDialog, TBuilder>
+    {
+        readonly TDialog dialog = new TDialog();
+        protected DialogBuilder(Context context) { dialog.owner = context as Activity; }
+        public TBuilder SetTitle(string title) { dialog.title = title; return (TBuilder)this; }
+        public TBuilder SetMessage(string message) { dialog.message = message; return (TBuilder)this; }
+        public TBuilder SetView(View view) { dialog.view = view; return (TBuilder)this; }
+        public TBuilder SetCancelable(bool cancelable) => (TBuilder)this;
+        public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.buttons.Add((text, handler, -1)); return (TBuilder)this; }
+        public TBuilder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.buttons.Add((text, handler, -2)); return (TBuilder)this; }
+        public TDialog Create() => dialog;
+        public TDialog Show() { dialog.Show(); return dialog; }
+    }
+
     public class AlertDialog : Dialog
     {
-        public class Builder : Java.Lang.Object
+        public class Builder : DialogBuilder<AlertDialog, Builder>
         {
-            readonly AlertDialog dialog = new AlertDialog();
-            public Builder(Context context) { dialog.owner = context as Activity; }
-            public Builder SetTitle(string title) { dialog.title = title; return this; }
-            public Builder SetMessage(string message) { dialog.message = message; return this; }
-            public Builder SetView(View view) { dialog.view = view; return this; }
-            public Builder SetCancelable(bool cancelable) => this;
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.buttons.Add((text, handler, -1)); return this; }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.buttons.Add((text, handler, -2)); return this; }
-            public AlertDialog Create() => dialog;
-            public AlertDialog Show() { dialog.Show(); return dialog; }
+            public Builder(Context context) : base(context) { }
         }
     }
 }
