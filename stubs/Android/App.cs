@@ -183,6 +183,9 @@ namespace Android.App
             resumed = false;
             foreach (var callback in Application.Callbacks.ToList()) callback.OnActivityPaused(this);
             Host.Print("[activity] " + GetType().Name + " paused");
+            // Screens fill the phone, so the one paused is no longer seen either.
+            started = false;
+            foreach (var callback in Application.Callbacks.ToList()) callback.OnActivityStopped(this);
         }
 
         internal void DoDestroy()
