@@ -78,7 +78,9 @@ namespace Android.StandIn
 
         public static void Stop()
         {
-            foreach (var tts in Engines.ToList()) tts.Shutdown();
+            List<Speech.Tts.TextToSpeech> engines;
+            lock (Engines) engines = Engines.ToList();
+            foreach (var tts in engines) tts.Shutdown();
             queue?.CompleteAdding();
             uiThread?.Join(2000);
         }
@@ -113,7 +115,10 @@ namespace Android.StandIn
         }
 
         /// <summary>True while the UI thread has work or an engine is speaking.</summary>
-        public static bool IsBusy => UiBusy || Engines.ToList().Any(e => e.Busy);
+        public static bool IsBusy
+        {
+            get { lock (Engines) return UiBusy || Engines.Any(e => e.Busy); }
+        }
 
         public static bool UiBusy => Volatile.Read(ref busy) > 0;
 
