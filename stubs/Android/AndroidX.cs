@@ -17,8 +17,7 @@ namespace AndroidX.AppCompat.App
 {
     public class ActionBar : Java.Lang.Object
     {
-        public bool HomeAsUp { get; private set; }
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
+        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
         public void SetDisplayShowHomeEnabled(bool showHome) { }
         public void SetHomeAsUpIndicator(int resId) { }
     }
@@ -133,7 +132,6 @@ namespace Google.Android.Material.Snackbar
     public class Snackbar : Java.Lang.Object
     {
         public const int LengthIndefinite = -2;
-        public const int LengthShort = -1;
         public const int LengthLong = 0;
 
         readonly string text;
@@ -185,7 +183,6 @@ namespace Android.Gms.Ads
     public class AdListener : Java.Lang.Object
     {
         public virtual void OnAdClosed() { }
-        public virtual void OnAdLoaded() { }
     }
 
     public class AdView : View

@@ -19,7 +19,6 @@ namespace Android
         public static class Permission
         {
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
-            public const string RecordAudio = "android.permission.RECORD_AUDIO";
         }
     }
 
@@ -34,7 +33,6 @@ namespace Android
         {
             public const int SimpleListItem1 = 17367043;
             public const int SimpleSpinnerItem = 17367048;
-            public const int SimpleSpinnerDropDownItem = 17367049;
         }
     }
 }
@@ -70,7 +68,6 @@ namespace Android.App
 
         internal static readonly List<IActivityLifecycleCallbacks> Callbacks = new List<IActivityLifecycleCallbacks>();
 
-        public Application() { }
         public Application(IntPtr handle, Runtime.JniHandleOwnership transfer) { }
 
         public static Android.Content.Context Context { get; set; }
@@ -94,7 +91,6 @@ namespace Android.App
         public MenuInflater MenuInflater => new MenuInflater();
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
         public FragmentManager FragmentManager => fragmentManager ??= new FragmentManager(this);
-        public bool IsFinishing => finished;
         public View ContentView => contentView;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
@@ -395,14 +391,11 @@ namespace Android.Content
         public string Action { get; private set; }
         public Net.Uri Data { get; private set; }
         public string Type { get; private set; }
-        public ActivityFlags Flags { get; private set; }
 
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetType(string type) { Type = type; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent SetFlags(ActivityFlags flags) => this;
         public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, int value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, IParcelable value) { extras[name] = value; return this; }
         public Intent PutStringArrayListExtra(string name, IList<string> value) { extras[name] = value; return this; }
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
@@ -552,17 +545,13 @@ namespace Android.Content.Res
 namespace Android.Content.PM
 {
     public enum Permission { Granted = 0, Denied = -1 }
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, SensorLandscape = 6 }
+    public enum ScreenOrientation { SensorLandscape = 6 }
     [Flags] public enum PackageInfoFlags { None = 0 }
 
-    public class ApplicationInfo : Java.Lang.Object
-    {
-        public string PackageName { get; internal set; }
-    }
+    public class ApplicationInfo : Java.Lang.Object { }
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
     }
 
@@ -576,13 +565,13 @@ namespace Android.Content.PM
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags)
         {
             if (packageName != Host.PackageName && !Host.Packages.Contains(packageName)) throw new NameNotFoundException(packageName);
-            return new ApplicationInfo { PackageName = packageName };
+            return new ApplicationInfo();
         }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
             if (packageName != Host.PackageName) throw new NameNotFoundException(packageName);
-            return new PackageInfo { PackageName = packageName, VersionName = Host.VersionName };
+            return new PackageInfo { VersionName = Host.VersionName };
         }
     }
 }
@@ -594,7 +583,7 @@ namespace Android.OS
 
     public class Bundle : Java.Lang.Object { }
 
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, R = 30, Tiramisu = 33 }
+    public enum BuildVersionCodes { }
 
     public static class Build
     {
@@ -646,10 +635,7 @@ namespace Android.Net
         public override string ToString() => value;
     }
 
-    public class NetworkInfo : Java.Lang.Object
-    {
-        public bool IsConnected => true;
-    }
+    public class NetworkInfo : Java.Lang.Object { }
 
     public class ConnectivityManager : Java.Lang.Object
     {

@@ -52,8 +52,6 @@ namespace Java.IO
     {
         public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
         public string AbsolutePath { get; }
-        public string Path => AbsolutePath;
-        public bool Exists() => System.IO.File.Exists(AbsolutePath) || System.IO.Directory.Exists(AbsolutePath);
         public override string ToString() => AbsolutePath;
     }
 }

@@ -35,7 +35,6 @@ namespace Android.Speech.Tts
         internal Voice(string name, Locale locale) { Name = name; Locale = locale; }
         public string Name { get; }
         public Locale Locale { get; }
-        public override string ToString() => Name;
     }
 
     public abstract class UtteranceProgressListener : Java.Lang.Object
@@ -82,8 +81,6 @@ namespace Android.Speech.Tts
             if (bound) new Thread(Work) { IsBackground = true, Name = "tts" }.Start();
             Host.Post(() => listener.OnInit(bound ? OperationResult.Success : OperationResult.Error));
         }
-
-        public TextToSpeech(Context context, IOnInitListener listener) : this(context, listener, "com.google.android.tts") { }
 
         public ICollection<Voice> Voices { get; }
         public Voice Voice { get; private set; }

@@ -103,14 +103,10 @@ namespace Android.Views
         public ViewGroup Parent { get; internal set; }
         public OS.IBinder WindowToken => null;
         public event EventHandler Click;
-        IOnClickListener clickListener;
-
-        public void SetOnClickListener(IOnClickListener listener) => clickListener = listener;
 
         public virtual bool PerformClick()
         {
             Click?.Invoke(this, EventArgs.Empty);
-            clickListener?.OnClick(this);
             return true;
         }
 
@@ -154,7 +150,6 @@ namespace Android.Views
             children.Add(child);
         }
 
-        public void RemoveAllViews() => children.Clear();
     }
 
     public class LayoutInflater : Java.Lang.Object
@@ -163,14 +158,12 @@ namespace Android.Views
         readonly Context context;
         public LayoutInflater(Context context) { this.context = context; }
 
-        public static LayoutInflater From(Context context) => new LayoutInflater(context);
-
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
             View view;
-            if (resource == Resource.Layout.SimpleListItem1 || resource == Resource.Layout.SimpleSpinnerItem || resource == Resource.Layout.SimpleSpinnerDropDownItem)
+            if (resource == Resource.Layout.SimpleListItem1 || resource == Resource.Layout.SimpleSpinnerItem)
             {
                 view = new Widget.TextView(context) { Id = 16908308 };
             }
@@ -445,7 +438,6 @@ namespace Android.Widget
         public override int Count => items.Count;
         public override Java.Lang.Object GetItem(int position) => new Java.Lang.String(Convert.ToString(items[position]));
         public override long GetItemId(int position) => position;
-        public void SetDropDownViewResource(int resource) { }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
@@ -459,21 +451,14 @@ namespace Android.Widget
     {
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(View view, int position) { View = view; Position = position; Id = position; }
+            public ItemClickEventArgs(View view, int position) { View = view; Position = position; }
             public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemLongClickEventArgs : ItemClickEventArgs
         {
             public ItemLongClickEventArgs(View view, int position) : base(view, position) { }
-            public bool Handled { get; set; } = true;
-        }
-
-        public class ItemSelectedEventArgs : ItemClickEventArgs
-        {
-            public ItemSelectedEventArgs(View view, int position) : base(view, position) { }
         }
 
         public AdapterView(Context context) : base(context) { }
@@ -503,13 +488,11 @@ namespace Android.Widget
         public ISpinnerAdapter Adapter { get => (ISpinnerAdapter)adapter; set { adapter = value; SelectedItemPosition = 0; } }
         public int SelectedItemPosition { get; private set; }
         public Java.Lang.Object SelectedItem => adapter == null || adapter.Count == 0 ? null : adapter.GetItem(SelectedItemPosition);
-        public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
         public void SetSelection(int position)
         {
             if (position < 0 || position >= (adapter?.Count ?? 0)) return;
             SelectedItemPosition = position;
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, position));
         }
 
         public override string State => "\"" + SelectedItem + "\"" + base.State;
@@ -521,7 +504,6 @@ namespace Android.Widget
         {
             public MenuItemClickEventArgs(IMenuItem item) { Item = item; }
             public IMenuItem Item { get; }
-            public bool Handled { get; set; } = true;
         }
 
         public class DismissEventArgs : EventArgs { }
