@@ -1,5 +1,5 @@
-// The device program: starts the app on the Android stand-in and reads the user's commands from
-// standard input (see README.md), printing what the screen and the phone do.
+// Stand-in for the phone, its console program: starts the app on the Android stand-in and reads
+// the user's commands from standard input (see README.md), printing what the screen and the phone do.
 using System;
 using System.Collections.Generic;
 
