@@ -21,13 +21,20 @@ namespace TextVoiceG.Tests
         }
 
         [Fact]
-        public void ContactUsOpensTheStorePageAndHelpHasTheInstallationGuide()
+        public void ContactUsOpensTheStorePage()
         {
             using (var app = new DeviceFixture().Start())
             {
                 Assert.Contains("[intent] android.intent.action.VIEW https://play.google.com/store/apps/details?id=com.TextVoice.TextVoiceG", app.Run("nav nav_share", "tap btnRateApp"));
                 Assert.Contains("[activity] MainActivity resumed", app.Run("up"));
+            }
+        }
 
+        [Fact]
+        public void HelpHasTheInstallationGuideAndTheDisabledPersonModeFeatures()
+        {
+            using (var app = new DeviceFixture().Start())
+            {
                 string help = app.Run("nav nav_help", "screen");
                 Assert.Contains("App Installation Guide", help);
                 Assert.Contains("Set Google Text to Speech as the default engine", help);
