@@ -1,3 +1,4 @@
+using System;
 using Android.Speech.Tts;
 
 namespace TextVoiceG
@@ -8,23 +9,29 @@ namespace TextVoiceG
     /// </summary>
     class utteranceProgressListener : UtteranceProgressListener
     {
-        HomeFragment that;
+        Action<string> highlightText;
+        Action onSingleSoundPartEnd;
 
-        public utteranceProgressListener(HomeFragment t)
+        public utteranceProgressListener(HomeFragment t) : this(t.HighlightText, t.OnSingleSoundPartEnd)
         {
-            that = t;
+        }
+
+        protected utteranceProgressListener(Action<string> highlightText, Action onSingleSoundPartEnd)
+        {
+            this.highlightText = highlightText;
+            this.onSingleSoundPartEnd = onSingleSoundPartEnd;
         }
 
         public override void OnStart(string utteranceId)
         {
-            that.HighlightText(utteranceId);
+            highlightText(utteranceId);
         }
 
         public override void OnDone(string utteranceId)
         {
             // Set before OnSingleSoundPartEnd, which compares it with the last part's id.
             Common.Utility.ReadCompletedUID = utteranceId;
-            that.OnSingleSoundPartEnd();
+            onSingleSoundPartEnd();
         }
 
         public override void OnError(string utteranceId)

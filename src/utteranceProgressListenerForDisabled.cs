@@ -1,33 +1,11 @@
-using Android.Speech.Tts;
-
 namespace TextVoiceG
 {
     /// <summary>
-    /// Passes the engine's utterance events to the home screen for disabled persons: a start highlights that part, a
-    /// finish records it as the last completed part and moves playback on.
+    /// The same utterance events, passed to the home screen for disabled persons.
     /// </summary>
-    class utteranceProgressListenerForDisabled : UtteranceProgressListener
+    class utteranceProgressListenerForDisabled : utteranceProgressListener
     {
-        HomeFragmentForDisabled that;
-
-        public utteranceProgressListenerForDisabled(HomeFragmentForDisabled t)
-        {
-            that = t;
-        }
-
-        public override void OnStart(string utteranceId)
-        {
-            that.HighlightText(utteranceId);
-        }
-
-        public override void OnDone(string utteranceId)
-        {
-            // Set before OnSingleSoundPartEnd, which compares it with the last part's id.
-            Common.Utility.ReadCompletedUID = utteranceId;
-            that.OnSingleSoundPartEnd();
-        }
-
-        public override void OnError(string utteranceId)
+        public utteranceProgressListenerForDisabled(HomeFragmentForDisabled t) : base(t.HighlightText, t.OnSingleSoundPartEnd)
         {
         }
     }
