@@ -123,13 +123,16 @@ namespace Android.StandIn
         public static bool UiBusy => Volatile.Read(ref busy) > 0;
 
         /// <summary>Waits until the UI thread and the speech engines have been idle for a while.</summary>
-        public static void WaitIdle(int quietMs = 150)
+        public static void WaitIdle() => WaitQuiet(() => IsBusy, 150);
+
+        /// <summary>Waits until busy has answered false for quietMs on end.</summary>
+        public static void WaitQuiet(Func<bool> busy, int quietMs)
         {
             var quietSince = DateTime.UtcNow;
             while ((DateTime.UtcNow - quietSince).TotalMilliseconds < quietMs)
             {
-                Thread.Sleep(10);
-                if (IsBusy) quietSince = DateTime.UtcNow;
+                Thread.Sleep(5);
+                if (busy()) quietSince = DateTime.UtcNow;
             }
         }
 

@@ -18,12 +18,10 @@ namespace Device
     public class Phone : IDisposable
     {
         readonly StringWriter log = new StringWriter();
-        readonly TextWriter echo;
 
         /// <param name="echo">Where events are printed as they happen (besides Log); may be null.</param>
         public Phone(string dataDir, TextWriter echo = null, int sdk = 34, int wordMs = 100, IEnumerable<string> without = null)
         {
-            this.echo = echo;
             Host.Out = new Tee(log, echo);
             Host.DataDir = Path.GetFullPath(dataDir);
             Host.Sdk = sdk;
@@ -62,15 +60,7 @@ namespace Device
         public void Wait() => Host.WaitIdle();
 
         /// <summary>Lets the UI thread finish what the last command set going (not the speech).</summary>
-        void Settle()
-        {
-            var quietSince = DateTime.UtcNow;
-            while ((DateTime.UtcNow - quietSince).TotalMilliseconds < 60)
-            {
-                System.Threading.Thread.Sleep(5);
-                if (Host.UiBusy) quietSince = DateTime.UtcNow;
-            }
-        }
+        void Settle() => Host.WaitQuiet(() => Host.UiBusy, 60);
 
         /// <summary>Runs one command line, as listed in README.md.</summary>
         public void Run(string line)
