@@ -1843,11 +1843,12 @@ namespace TextVoiceG
                         if (item != "" && item != "." && item.Contains("."))
                         {
                             double temp;
-                            bool isNum = double.TryParse(item, out temp);
+                            bool isNum = double.TryParse(item.Trim('.'), out temp);
                             var splitNum = item.Trim('.').Split('.');
-                            // A token that parses as a number and has a dot between digits, such
-                            // as "3.14", becomes "3#&14". Only the first two pieces are kept, so a
-                            // token with more dots loses its later pieces in the replacement.
+                            // A token that parses as a number without its edge dots and has a dot
+                            // between digits, such as "3.14" or "3.14." at a sentence end, becomes
+                            // "3#&14" (an edge full stop stays). Only the first two pieces are kept,
+                            // so a token with more dots loses its later pieces in the replacement.
                             if (isNum && splitNum.Length > 1)
                             {
                                 if (splitNum != null && splitNum.Length > 0)
@@ -1856,7 +1857,7 @@ namespace TextVoiceG
                                     // this token's position. The same number appearing elsewhere
                                     // is masked too.
                                     string numItem = splitNum[0] + "#&" + splitNum[1];
-                                    cleanText = cleanText.Replace(item, numItem);
+                                    cleanText = cleanText.Replace(item.Trim('.'), numItem);
                                 }
                             }
                             else

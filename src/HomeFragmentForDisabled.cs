@@ -1790,9 +1790,10 @@ namespace TextVoiceG
                         if (wordsWithFullStopItem != "" && wordsWithFullStopItem != "." && wordsWithFullStopItem.Contains("."))
                         {
                             double n;
-                            bool isNumeric = double.TryParse(wordsWithFullStopItem, out n);
+                            bool isNumeric = double.TryParse(wordsWithFullStopItem.Trim('.'), out n);
                             var wordsWOFullStop = wordsWithFullStopItem.Trim('.').Split('.');
-                            // A number with a decimal point, such as "3.14", becomes "3#&14" so
+                            // A number with a decimal point, such as "3.14" (edge dots aside, so a
+                            // sentence-ending "3.14." keeps its full stop), becomes "3#&14" so
                             // the later split on '.' keeps it whole. Only the first two
                             // dot-separated pieces are kept.
                             if (isNumeric && wordsWOFullStop.Length > 1)
@@ -1800,7 +1801,7 @@ namespace TextVoiceG
                                 if (wordsWOFullStop != null && wordsWOFullStop.Length > 0)
                                 {
                                     var wordsWithDot = wordsWOFullStop[0] + "#&" + wordsWOFullStop[1];
-                                    cleanText = cleanText.Replace(wordsWithFullStopItem, wordsWithDot);
+                                    cleanText = cleanText.Replace(wordsWithFullStopItem.Trim('.'), wordsWithDot);
                                 }
                             }
                             else

@@ -51,6 +51,10 @@ namespace TextVoiceG.Tests
                     "Mr A.B. Smith paid 3.50 dollars. [[Then he left.]] Bye",
                     "Mr A.B. Smith paid 3.50 dollars. Then he left. [[Bye]]",
                 }, highlights);
+
+                string numberAtEnd = app.Run("type editWhatToSay The price is 3.50. Pay now. It was 2.5 before.", "tap togglebtnPlayPause", "wait");
+                Assert.Equal(new[] { "[tts] The price is 3.50. ", "[tts] Pay now. ", "[tts] It was 2.5 before. " }, DeviceFixture.Lines(numberAtEnd, "[tts]"));
+                Assert.StartsWith("[[The price is 3.50.]] Pay now. It was 2.5 before.", highlights[3]);
             }
         }
 
