@@ -709,10 +709,9 @@ namespace TextVoiceG
                             if (resultSynthesize == OperationResult.Success)
                             {
                                 this.ShowLoadingPopup();
-                                // On the older path, the UI thread is blocked for 8 seconds as a
-                                // fixed wait for the file, and then the popup is hidden.
-                                System.Threading.Thread.Sleep(8000);
-                                this.HideLoadingPopup();
+                                // On the older path, the popup is hidden after a fixed wait of 8
+                                // seconds for the file, which runs off the UI thread.
+                                System.Threading.Tasks.Task.Delay(8000).ContinueWith(t => Activity.RunOnUiThread(() => this.HideLoadingPopup()));
                             }
                             else
                             {
@@ -840,8 +839,8 @@ namespace TextVoiceG
                     share.PutExtra(Intent.ExtraStream, (IParcelable)uri);
                     share.SetFlags(ActivityFlags.GrantReadUriPermission);
 
-                    share.SetFlags(ActivityFlags.ClearTop);
-                    share.SetFlags(ActivityFlags.NewTask);
+                    share.AddFlags(ActivityFlags.ClearTop);
+                    share.AddFlags(ActivityFlags.NewTask);
 
                     StartActivity(Intent.CreateChooser(share, "Share using..."));
 
@@ -2081,10 +2080,10 @@ namespace TextVoiceG
                                 addTextPart.textEndIndex = textStartIndex + textPart.Length;
 
                                 // At the last word of the final full group, the +1 for a
-                                // separating space is skipped.
+                                // separating space is kept, as the remainder group follows it.
                                 if (c == (checkchar - 1))
                                 {
-                                    textStartIndex = textStartIndex + textPart.Length;
+                                    textStartIndex = textStartIndex + textPart.Length + 1;
                                 }
                                 else
                                 {
@@ -2247,7 +2246,8 @@ namespace TextVoiceG
         }
 
         /// <summary>
-        /// lastAddedText is cleared so that a new view never resumes a stale part list.
+        /// lastAddedText is cleared so that a new view never resumes a stale part list. The engine
+        /// is shut down, so its service connection is released.
         /// </summary>
         public override void OnDestroy()
         {
@@ -2267,6 +2267,7 @@ namespace TextVoiceG
                 {
                     this.lastAddedText = "";
                     this.StopTTS();
+                    textToSpeech.Shutdown();
                 }
 
             }

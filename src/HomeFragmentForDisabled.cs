@@ -715,16 +715,15 @@ namespace TextVoiceG
                         else
                         {
                             // On older APIs the utterance id is passed in a parameter map. The
-                            // loading popup is shown for a fixed 8 seconds on the calling thread
-                            // instead of waiting for a callback.
+                            // loading popup is hidden after a fixed 8 seconds, waited off the UI
+                            // thread.
                             Dictionary<string, string> myHashAlarm = new Dictionary<string, string>();
                             myHashAlarm.Add("utteranceId", Convert.ToString(guid));
                             var successStatus = textToSpeech.SynthesizeToFile(txtDataToPlay, myHashAlarm, downloadFilePath);
                             if (successStatus == OperationResult.Success)
                             {
                                 ShowLoadingPopup();
-                                System.Threading.Thread.Sleep(8000);
-                                HideLoadingPopup();
+                                System.Threading.Tasks.Task.Delay(8000).ContinueWith(t => Activity.RunOnUiThread(() => HideLoadingPopup()));
 
                             }
                             else
@@ -845,8 +844,8 @@ namespace TextVoiceG
                     shareIntent.SetType("audio/wav");
                     shareIntent.PutExtra(Intent.ExtraStream, uri);
                     shareIntent.SetFlags(Android.Content.ActivityFlags.GrantReadUriPermission);
-                    shareIntent.SetFlags(ActivityFlags.ClearTop);
-                    shareIntent.SetFlags(Android.Content.ActivityFlags.NewTask);
+                    shareIntent.AddFlags(ActivityFlags.ClearTop);
+                    shareIntent.AddFlags(Android.Content.ActivityFlags.NewTask);
                     StartActivity(Intent.CreateChooser(shareIntent, "Share using..."));
 
                     btnCancelPopup_Click();
@@ -1996,12 +1995,11 @@ namespace TextVoiceG
                                 obj.utterenceId = Convert.ToString(guid);
                                 obj.textStartIndex = textStartIndex;
                                 obj.textEndIndex = textStartIndex + text.Length;
-                                // Offsets assume one space between parts. The step after the last
-                                // full part adds no space. Example: parts of length 10, 12 and 4
-                                // start at 0, 11 and 23.
+                                // Offsets assume one space between parts, the remainder's too.
+                                // Example: parts of length 10, 12 and 4 start at 0, 11 and 24.
                                 if (i == eachBulkCount - 1)
                                 {
-                                    textStartIndex = textStartIndex + text.Length;
+                                    textStartIndex = textStartIndex + text.Length + 1;
                                 }
                                 else
                                 {
@@ -2152,6 +2150,7 @@ namespace TextVoiceG
                 {
                     lastAddedText = "";
                     StopTTS();
+                    textToSpeech.Shutdown();
                 }
             }
             catch (Exception ex)

@@ -440,6 +440,12 @@ namespace TextVoiceG
 
 
                 //loading default fragment homepage
+                // A home fragment restored with the saved state after a rotation is kept, and no
+                // second one is added over it.
+                if (FragmentManager.FindFragmentById(Resource.Id.home_frame) != null)
+                {
+                    return;
+                }
                 bool isPersonModeEnable = GetSettingsBool("cbDisabledPersonMode");
                 if (isPersonModeEnable)
                 {
@@ -470,7 +476,7 @@ namespace TextVoiceG
 
         /// <summary>
         /// True while this activity is in the foreground; cleared by OnPause and OnDestroy and set
-        /// again in OnCreate.
+        /// again in OnCreate and OnResume.
         /// </summary>
         bool isfocusOnMainActivity = true;
         private void DrawerLayout_DrawerClosed(object sender, DrawerLayout.DrawerClosedEventArgs e)
@@ -538,6 +544,7 @@ namespace TextVoiceG
             try
             {
                 base.OnResume();
+                isfocusOnMainActivity = true;
             }
             catch (Exception ex)
             {

@@ -16,6 +16,7 @@ namespace TextVoiceG.Common
         public static PdfBooks GetTextFromAllPages(string filePath)
         {
             PdfBooks ReturnPDF = new PdfBooks();
+            PdfReader reader = null;
             try
             {
 
@@ -23,7 +24,7 @@ namespace TextVoiceG.Common
 
                 if (Extension.ToLower() == ".pdf")
                 {
-                    PdfReader reader = new PdfReader(filePath);
+                    reader = new PdfReader(filePath);
                     if (reader != null)
                     {
                         ReturnPDF.noOfPages = reader.NumberOfPages;
@@ -78,6 +79,11 @@ namespace TextVoiceG.Common
             }
             catch (Exception ex)
             {
+                // The reader is closed here too, so a failed page does not keep the file open.
+                if (reader != null)
+                {
+                    reader.Close();
+                }
                 return null;
             }
         }

@@ -63,9 +63,9 @@ namespace TextVoiceG.Common
         /* End of Variables for NOT NULL & "" value*/
         public static bool IsTextOrSettingsChanged(string lastText, string newText)
         {
-            // Convert.ToString turns a null string into an empty one, so a null and an empty or
-            // blank text count as equal and no null check is needed before Trim.
-            if (Convert.ToString(lastText).Trim() != Convert.ToString(newText).Trim() || IsSettingsChanged)
+            // A null text is read as an empty one, so a null and an empty or blank text count as
+            // equal and Trim is never called on null.
+            if ((lastText ?? "").Trim() != (newText ?? "").Trim() || IsSettingsChanged)
             {
                 return true;
             }

@@ -196,6 +196,7 @@ namespace Android.App
         internal void AddFragment(int containerId, Fragment fragment)
         {
             fragment.Activity = this;
+            fragment.containerId = containerId;
             fragments.Add(fragment);
             fragment.OnCreate(null);
             var container = contentView?.FindViewById<ViewGroup>(containerId);
@@ -208,6 +209,7 @@ namespace Android.App
 
     public class Fragment : Java.Lang.Object
     {
+        internal int containerId;
         public Activity Activity { get; internal set; }
         public View View { get; internal set; }
         public Content.Res.Resources Resources => Activity.Resources;
@@ -229,6 +231,7 @@ namespace Android.App
         readonly Activity activity;
         internal FragmentManager(Activity activity) { this.activity = activity; }
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(activity);
+        public Fragment FindFragmentById(int id) => activity.fragments.LastOrDefault(f => f.containerId == id);
     }
 
     public class FragmentTransaction : Java.Lang.Object
@@ -395,6 +398,7 @@ namespace Android.Content
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetType(string type) { Type = type; return this; }
         public Intent SetFlags(ActivityFlags flags) => this;
+        public Intent AddFlags(ActivityFlags flags) => this;
         public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, IParcelable value) { extras[name] = value; return this; }
         public Intent PutStringArrayListExtra(string name, IList<string> value) { extras[name] = value; return this; }

@@ -25,7 +25,7 @@ namespace TextVoiceG.Tests
                 Assert.Equal(3, highlights.Count);
                 Assert.StartsWith("[[one two three four five]] six", highlights[0]);
                 Assert.Contains("five [[six seven eight nine ten]]", highlights[1]);
-                Assert.Matches(@"ten\[\[ ?eleven twelve\]\]$", highlights[2]);
+                Assert.EndsWith("ten [[eleven twelve]]", highlights[2]);
                 Assert.Contains("togglebtnPlayPause ToggleButton Play [ ]", app.Screen());
 
                 var stored = DbOperations.GetOldConversions().Single();
@@ -115,12 +115,16 @@ namespace TextVoiceG.Tests
             }
         }
 
-        [Fact]
-        public void DownloadWritesAWavFileAndOffersToShareIt()
+        [Theory]
+        [InlineData(34)]
+        [InlineData(20)]
+        public void DownloadWritesAWavFileAndOffersToShareIt(int sdk)
         {
-            using (var app = new DeviceFixture().Start())
+            using (var app = new DeviceFixture().Start(sdk: sdk))
             {
+                var watch = System.Diagnostics.Stopwatch.StartNew();
                 string log = app.Run("type editWhatToSay Hello there. How are you?", "tap btnDownload", "wait");
+                Assert.InRange(watch.ElapsedMilliseconds, 0, 4000);
 
                 string file = Directory.GetFiles(Path.Combine(app.DataDir, "storage", "Download")).Single();
                 Assert.Matches(@"/TextVoice[0-9a-f-]{36}\.wav$", file);

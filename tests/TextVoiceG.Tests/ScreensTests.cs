@@ -60,6 +60,21 @@ namespace TextVoiceG.Tests
         }
 
         [Fact]
+        public void DisabledHomeDownloadsBelowSdk21AndReleasesTheEngineOnExit()
+        {
+            using (var app = new DeviceFixture("<boolean name=\"cbDisabledPersonMode\" value=\"true\" />").Start(sdk: 20))
+            {
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                string log = app.Run("type txtData Hello there.", "tap btnDownload", "wait");
+                Assert.InRange(watch.ElapsedMilliseconds, 0, 4000);
+                Assert.Contains("[dialog] Audio file saved", log);
+
+                Assert.Contains("[app] no activity left", app.Run("back", "back", "button Yes"));
+                Assert.Empty(Android.StandIn.Host.Engines);
+            }
+        }
+
+        [Fact]
         public async Task AnErrorIsReportedWithTheDeviceDetails()
         {
             using (var app = new DeviceFixture().Start())

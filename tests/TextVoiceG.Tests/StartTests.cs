@@ -55,6 +55,7 @@ namespace TextVoiceG.Tests
                 Assert.DoesNotContain("destroyed", app.Run("button No"));
                 Assert.Contains("[dialog] Exit", app.Run("nav nav_signout"));
                 Assert.Contains("[app] no activity left", app.Run("button Yes"));
+                Assert.Empty(Android.StandIn.Host.Engines);
             }
         }
 
