@@ -2079,11 +2079,11 @@ namespace TextVoiceG
                                 addTextPart.textStartIndex = textStartIndex;
                                 addTextPart.textEndIndex = textStartIndex + textPart.Length;
 
-                                // At the last word of the final full group, the +1 for a
-                                // separating space is kept, as the remainder group follows it.
-                                if (c == (checkchar - 1))
+                                // At the last word of the text, the +1 for a separating space is
+                                // skipped; a remainder group after this one keeps it.
+                                if (c == (splitWords.Length - 1))
                                 {
-                                    textStartIndex = textStartIndex + textPart.Length + 1;
+                                    textStartIndex = textStartIndex + textPart.Length;
                                 }
                                 else
                                 {

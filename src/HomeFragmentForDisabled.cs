@@ -1995,11 +1995,12 @@ namespace TextVoiceG
                                 obj.utterenceId = Convert.ToString(guid);
                                 obj.textStartIndex = textStartIndex;
                                 obj.textEndIndex = textStartIndex + text.Length;
-                                // Offsets assume one space between parts, the remainder's too.
-                                // Example: parts of length 10, 12 and 4 start at 0, 11 and 24.
-                                if (i == eachBulkCount - 1)
+                                // Offsets assume one space between parts. The step after the last
+                                // word of the text adds no space. Example: parts of length 10, 12
+                                // and 4 start at 0, 11 and 24.
+                                if (i == splittedText.Length - 1)
                                 {
-                                    textStartIndex = textStartIndex + text.Length + 1;
+                                    textStartIndex = textStartIndex + text.Length;
                                 }
                                 else
                                 {
