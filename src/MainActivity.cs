@@ -746,7 +746,7 @@ namespace TextVoiceG
                     DbOperations.CreateDatabase();
                     SaveBoolValues("IsInstallTtsShown", true);
                     // A fresh install starts with a limit of 3000.
-                    SaveIntValues("downloadcharacterLimit", 3000);
+                    SaveIntValues("downloadcharacterLimit", Utility.downloadcharacterForNewUsers);
                     Utility.isFirstTime = true;
                 }
                 else
@@ -755,7 +755,7 @@ namespace TextVoiceG
                     // earlier is kept.
                     if (GetIntValues("downloadcharacterLimit") == 0)
                     {
-                        SaveIntValues("downloadcharacterLimit", 3500);
+                        SaveIntValues("downloadcharacterLimit", Utility.downloadcharacterOldUsers);
                     }
                     Utility.isFirstTime = false;
                 }

@@ -29,7 +29,7 @@ namespace TextVoiceG.Common
         /// Starts at the older users' limit of 3500 and can be lowered at runtime to the 3000
         /// allowed for new users.
         /// </summary>
-        public static int downloadcharacterLimit = 3500; //Date 26-02-2024 Added this line to make download character limit.
+        public static int downloadcharacterLimit = downloadcharacterOldUsers; //Date 26-02-2024 Added this line to make download character limit.
         public static bool isFirstTime = false; // for inter ad first time load
         public static bool isUpdatePopupShown = false; // showing update popup true of false
         public static string appVersion = "";
