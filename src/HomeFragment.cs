@@ -2056,12 +2056,12 @@ namespace TextVoiceG
                     else
                     {
                         int textStartIndex = 0;
-                        // Example with 50 words and a group size of 22: gTotal is 2, checkchar is
-                        // 44, and chaFive is 6. Words 0 to 43 form two full groups, and words 44
-                        // to 49 form the remainder group.
-                        int gTotal = splitWords.Length / Common.Utility.highLightWordCount;
-                        int checkchar = gTotal * Common.Utility.highLightWordCount;
-                        int chaFive = splitWords.Length % Common.Utility.highLightWordCount;
+                        // Example with 50 words and a group size of 22: eachPartCount is 2,
+                        // eachBulkCount is 44, and lastCount is 6. Words 0 to 43 form two full
+                        // groups, and words 44 to 49 form the remainder group.
+                        int eachPartCount = splitWords.Length / Common.Utility.highLightWordCount;
+                        int eachBulkCount = eachPartCount * Common.Utility.highLightWordCount;
+                        int lastCount = splitWords.Length % Common.Utility.highLightWordCount;
 
                         for (int c = 0; c < splitWords.Length; c++)
                         {
@@ -2095,7 +2095,7 @@ namespace TextVoiceG
                                 GroupText.Clear();
                                 iCount = 0;
                             }
-                            else if (c >= checkchar && iCount == chaFive)
+                            else if (c >= eachBulkCount && iCount == lastCount)
                             {
                                 string textPart = Convert.ToString(GroupText).Trim(' ');
                                 var uid = System.Guid.NewGuid();
