@@ -582,8 +582,7 @@ namespace TextVoiceG
             try
             {
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(mainContext);
-                int resultDataSaved = prefs.GetInt(GetKey, 0);
-                return resultDataSaved;
+                return prefs.GetInt(GetKey, 0);
             }
             catch (Exception ex)
             {
@@ -669,7 +668,7 @@ namespace TextVoiceG
                 // This flag switches the utterance callbacks from highlighting to file-completion
                 // handling. Play paths set it back to false.
                 isReqFrDownload = true;
-                string text = ((TextView)this.editWhatToSay).Text.Trim();
+                string text = this.editWhatToSay.Text.Trim();
                 if (textToSpeech != null && !string.IsNullOrEmpty(text))
                 {
                     if (text.Length < Common.Utility.downloadcharacterLimit)
@@ -1085,8 +1084,7 @@ namespace TextVoiceG
             try
             {
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(mainContext);
-                string result = prefs.GetString(GetKey, string.Empty);
-                return result;
+                return prefs.GetString(GetKey, string.Empty);
             }
             catch (Exception ex)
             {
@@ -1239,7 +1237,7 @@ namespace TextVoiceG
         {
             try
             {
-                string text = Convert.ToString(this.editWhatToSay.Text).Trim().Replace("*", " ");
+                string text = this.editWhatToSay.Text.Trim().Replace("*", " ");
                 isReqFrDownload = false;
                 if (!string.IsNullOrEmpty(text))
                 {

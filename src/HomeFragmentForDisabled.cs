@@ -604,8 +604,7 @@ namespace TextVoiceG
             try
             {
                 ISharedPreferences sharedPref = PreferenceManager.GetDefaultSharedPreferences(mainContext);
-                int value = sharedPref.GetInt(GetKey, 0);
-                return value;
+                return sharedPref.GetInt(GetKey, 0);
             }
             catch (Exception ex)
             {
@@ -1070,8 +1069,7 @@ namespace TextVoiceG
             try
             {
                 ISharedPreferences sharedPref = PreferenceManager.GetDefaultSharedPreferences(mainContext);
-                string value = sharedPref.GetString(GetKey, string.Empty);
-                return value;
+                return sharedPref.GetString(GetKey, string.Empty);
             }
             catch (Exception ex)
             {
@@ -1200,7 +1198,7 @@ namespace TextVoiceG
             try
             {
                 // '*' is spoken as a space.
-                string txtDataToPlay = Convert.ToString(editWhatToSay.Text).Trim().Replace("*", " ");
+                string txtDataToPlay = editWhatToSay.Text.Trim().Replace("*", " ");
                 isReqFrDownload = false;
                 if (!string.IsNullOrEmpty(txtDataToPlay))
                 {
@@ -1283,8 +1281,7 @@ namespace TextVoiceG
             try
             {
                 ISharedPreferences sharedPref = PreferenceManager.GetDefaultSharedPreferences(mainContext);
-                bool value = sharedPref.GetBoolean(GetKey, false);
-                return value;
+                return sharedPref.GetBoolean(GetKey, false);
             }
             catch (Exception ex)
             {

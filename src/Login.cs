@@ -99,8 +99,7 @@ namespace TextVoiceG
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
                 // An absent key reads as false, the same value returned when the read throws, so
                 // callers cannot tell the two apart.
-                bool IsTextLast = prefs.GetBoolean(GetKey, false);
-                return IsTextLast;
+                return prefs.GetBoolean(GetKey, false);
             }
             catch (Exception ex)
             {
@@ -153,8 +152,7 @@ namespace TextVoiceG
             {
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
                 // An absent key reads as 0, the same value returned after an exception.
-                int IsTextLast = prefs.GetInt(GetKey, 0);
-                return IsTextLast;
+                return prefs.GetInt(GetKey, 0);
             }
             catch (Exception ex)
             {

@@ -526,8 +526,7 @@ namespace TextVoiceG
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
                 // An absent key reads as false, so features behind these flags stay off until the
                 // user turns them on.
-                bool IsSpeechToText = prefs.GetBoolean(GetKey, false);
-                return IsSpeechToText;
+                return prefs.GetBoolean(GetKey, false);
             }
             catch (Exception ex)
             {
@@ -722,8 +721,7 @@ namespace TextVoiceG
             try
             {
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
-                bool IsTextLast = prefs.GetBoolean(GetKey, false);
-                return IsTextLast;
+                return prefs.GetBoolean(GetKey, false);
             }
             catch (Exception ex)
             {
@@ -779,8 +777,7 @@ namespace TextVoiceG
             try
             {
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(this);
-                int IsTextLast = prefs.GetInt(GetKey, 0);
-                return IsTextLast;
+                return prefs.GetInt(GetKey, 0);
             }
             catch (Exception ex)
             {
